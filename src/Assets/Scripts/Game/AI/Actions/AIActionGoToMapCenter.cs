@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class AIActionGoToMapCenter : AIActionBase
+{
+    public AIActionGoToMapCenter()
+    {
+
+    }
+
+    public override void Evaluate(out float rank, out float weight)
+    {
+        rank = 0f;
+        weight = 1f;
+        if (AIGenericConsiderations.IsMoving(Entity) == false &&
+            AIGenericConsiderations.HasValidTarget(Entity) == false)
+        {
+            rank = 0.5f;
+        }
+    }
+
+    public override void Perform(float dt)
+    {
+        base.Perform(dt);
+
+        Entity.Get<MoveComponent>().StartMovingTo(Vector3.zero);
+        IsDone = true;
+    }
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class AIActionGoToResourceSite : AIActionBase
+{
+    public AIActionGoToResourceSite()
+    {
+
+    }
+
+    public override void Evaluate(out float rank, out float weight)
+    {
+        rank = 0f;
+        weight = 1f;
+        if (AIGenericConsiderations.IsMoving(Entity) == false &&
+            AIGenericConsiderations.HasResourceSite(Entity) &&
+            AIGenericConsiderations.IsAtResourceSite(Entity) == false)
+        {
+            rank = 0.5f;
+        }
+    }
+
+    public override void Perform(float dt)
+    {
+        base.Perform(dt);
+
+        Entity targetResourceSite = Entity.Get<CharacterResourceComponent>().ResourceSiteEntity;
+        if (targetResourceSite == null || EntityUtils.IsValidAndAlive(targetResourceSite) == false)
+        {
+            IsDone = true;
+            return;
+        }
+
+        EntityUtils.MoveTowardsEntity(Entity, targetResourceSite);
+
+        IsDone = true;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EntityRef : MonoBehaviour {
+
+	public Entity Entity { get; set; }
+}

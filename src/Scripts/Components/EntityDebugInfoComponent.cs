@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EntityDebugInfoComponent : EntityComponentBase
+{
+    public EntityDebugInfoComponent()
+    {
+    }
+}
