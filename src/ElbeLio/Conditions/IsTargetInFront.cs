@@ -15,7 +15,7 @@ namespace ParadoxNotion.Services.Conditions
 			}
 			
 			Entity target = null;
-			if (EntityUtils.GetValidTarget(entity, ref target) && EntityUtils.IsTargetInWeaponRange(entity, target) && EntityUtils.IsTargetInFront(entity, target.Position))
+			if (EntityUtils.GetValidTarget(entity, out target) && EntityUtils.IsTargetInWeaponRange(entity, target) && EntityUtils.IsTargetInFront(entity, target.Position))
 			{
 				return true;
 			}

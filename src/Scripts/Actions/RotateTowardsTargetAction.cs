@@ -25,7 +25,7 @@ namespace ParadoxNotion.Services.Actions
                 return;
             }
             Entity target = null;
-            if (EntityUtils.GetValidTarget(entity, ref target))
+            if (EntityUtils.GetValidTarget(entity, out target))
             {
                 if (!EntityUtils.IsTargetInWeaponRange(entity, target))
                 {

@@ -279,7 +279,7 @@ public class ResourceManager : ManagerBase, ISaveable
 		}
 	}
 
-	public bool TryConsumingResources(int amount, ResourceType type, Entity entity)
+	public bool TryConsumingResources(int amount, ResourceType type, Entity entity = null)
 	{
 		bool isAffordable = true;
 		isAffordable = IsCostAffordable(amount, type);

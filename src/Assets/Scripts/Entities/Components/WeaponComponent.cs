@@ -155,7 +155,7 @@ public class WeaponComponent : EntityComponentBase
             ? (this.Entity.GO.transform.position + Vector3.up)
             : gunLocator.transform.position;
 
-        var entity = EntityFactory.CreateEntity("Projectile", EntityType.Projectile, TeamID.Neutral, pos);
+        var entity = EntityFactory.CreateEntity("Projectile", EntityType.Projectile, TeamID.Neutral, pos, Quaternion.identity);
 
         EntityProjectileFactory.SetExtraParams(entity, pos,
             this.Entity.Get<TargetComponent>().Target.Position + Vector3.up,

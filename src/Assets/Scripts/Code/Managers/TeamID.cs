@@ -1,0 +1,7 @@
+public enum TeamID {
+    Friendly,
+    FriendlyNeutral,
+    Enemy,
+    Neutral,
+    Hostile
+}

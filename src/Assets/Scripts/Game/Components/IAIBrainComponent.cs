@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public interface IAIBrainComponent
+{
+    List<GameComponentBase> GetComponents();
+    void OnActionFound(AIActionBase action);
+}

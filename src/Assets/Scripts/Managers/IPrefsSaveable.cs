@@ -1,0 +1,4 @@
+public interface IPrefsSaveable {
+    void LoadPrefs();
+    void SavePrefs();
+}

@@ -1,0 +1,6 @@
+public enum EntityType {
+    Building,
+    Character,
+    Projectile,
+    VFX
+}

@@ -1,0 +1,10 @@
+public enum CharacterType
+{
+    Nothing,
+    Player,
+    Villager,
+    Warrior,
+    Enemy,
+    BountyHunter,
+    Monster
+}

@@ -1,0 +1,6 @@
+public enum GameViewType {
+    TopDownView,
+    FirstPersonView,
+
+    TopDown = TopDownView
+}

@@ -1,0 +1,11 @@
+public enum ResourceType
+{
+    Nothing,
+    Food,
+    Wood,
+    Stone,
+    Everything,
+
+    None = Nothing,
+    Undefined = Nothing
+}

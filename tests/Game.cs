@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the host does, with a fresh save folder and a fixed seed, and keeps its log.
+public static class Game
+{
+    public static readonly List<string> Log = new List<string>();
+
+    static Game()
+    {
+        Player.EchoLog = false;
+        Player.LogMessage += (type, message) => Log.Add(type + ": " + message);
+    }
+
+    public static string NewDataFolder()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "vv-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        Environment.SetEnvironmentVariable("VIKING_VILLAGE_DATA", folder);
+        return folder;
+    }
+
+    // Boots from Loader up to the start menu; keeps the save folder unless fresh is asked.
+    public static void Start(bool freshData = true)
+    {
+        if (freshData)
+        {
+            NewDataFolder();
+        }
+        Log.Clear();
+        Player.Boot("Loader", 1);
+        Player.Run(8f);
+    }
+
+    // A new fixed-days game on Normal, with the info popup closed.
+    public static void StartNewGame()
+    {
+        Start();
+        Click("Start");
+        Player.Run(1f);
+        Click("FixedDays");
+        Player.Run(3f);
+        if (Shows("InfoPopup"))
+        {
+            Click("Close");
+            Player.Run(1f);
+        }
+    }
+
+    public static void Click(string name)
+    {
+        Assert.True(Player.Click(name), "nothing clickable named " + name);
+    }
+
+    public static List<string> Screen()
+    {
+        return Player.ScreenLines();
+    }
+
+    public static bool Shows(string name)
+    {
+        GameObject go = Player.AllSceneObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+        return go != null;
+    }
+
+    public static string Text(string name)
+    {
+        GameObject go = Player.AllSceneObjects().First(o => o.name == name && o.GetComponent<UnityEngine.UI.Text>() != null);
+        return go.GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    public static IEnumerable<string> Errors()
+    {
+        return Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception"));
+    }
+}
