@@ -35,12 +35,22 @@ public class EntityCharacterFactory : EntityFactory {
                 CharacterResourceComponent characterResource = entity.Add<CharacterResourceComponent>();
                 characterResource.SetResourceType(ResourceType.Nothing);
                 entity.Get<CharacterComponent>().SetProfessionType(ProfessionType.Nothing);
+                AIBrainComponent villagerBrain = entity.Get<AIBrainComponent>();
+                villagerBrain.Add<AIActionFindResourceSite>();
+                villagerBrain.Add<AIActionGoToResourceSite>();
+                villagerBrain.Add<AIActionCollectResource>();
+                villagerBrain.Add<AIActionFindResourceStorageSite>();
+                villagerBrain.Add<AIActionGoToResourceStorageSite>();
+                villagerBrain.Add<AIActionDepositResource>();
                 break;
             case CharacterType.Player:
+                AddFightActions(entity.Get<AIBrainComponent>());
                 break;
             case CharacterType.Warrior:
+                AddFightActions(entity.Get<AIBrainComponent>()).Add<AIActionGoToNearestEnemySpawnPoint>();
                 break;
             case CharacterType.Enemy:
+                AddFightActions(entity.Get<AIBrainComponent>()).Add<AIActionGoToMapCenter>();
                 break;
         }
 
@@ -76,6 +86,13 @@ public class EntityCharacterFactory : EntityFactory {
         characterController.center = new Vector3(0.0f, 1.0f, 0.0f);
         characterController.height = 2.0f;
         characterController.stepOffset = 0.0f;
+    }
+
+    private static AIBrainComponent AddFightActions(AIBrainComponent brain) {
+        brain.Add<AIActionRunTowardsTarget>();
+        brain.Add<AIActionRotateTowardsTarget>();
+        brain.Add<AIActionStopMovingIfTargetFound>();
+        return brain;
     }
 
     public static void ConfigureCharacterEntity(Entity entity, string uid, TeamID teamId) {
