@@ -110,6 +110,7 @@ public class ScreenStartMenuController : ScreenControllerBase {
     }
 
     private void OnQuitGameClicked() {
+        Application.Quit();
     }
 
     private void OnRateGameClicked() {

@@ -161,7 +161,18 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get { return productCollection; } }
 
+            // The store answers on the next frame, after the call has returned, as a real store does.
             public void InitiatePurchase(Product product)
+            {
+                Action<float> answer = null;
+                Action forget = null;
+                answer = dt => { forget(); Answer(product); };
+                forget = () => { Player.FrameTick -= answer; Player.WorldReset -= forget; };
+                Player.FrameTick += answer;
+                Player.WorldReset += forget;
+            }
+
+            void Answer(Product product)
             {
                 if (product == null) return;
                 if (productCollection.WithID(product.definition.id) == null)

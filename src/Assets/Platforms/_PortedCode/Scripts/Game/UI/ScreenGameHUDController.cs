@@ -103,6 +103,7 @@ public class ScreenGameHUDController : ScreenControllerBase {
 	
 	private void OnShipProgressButtonClicked()
 	{
+		Context.Me.EventManager.SendEvent(EventId.UIFinalShipProgressClicked);
 	}
 
 
