@@ -38,10 +38,15 @@ public static class Game
         Player.Run(8f);
     }
 
-    // A new fixed-days game on Normal, with the info popup closed.
-    public static void StartNewGame()
+    // A new fixed-days game on Normal, with the info popup closed; optionally other starting resources.
+    public static void StartNewGame(int startingResources = 0)
     {
         Start();
+        if (startingResources > 0)
+        {
+            DebugEngine.Instance.resourceFood = DebugEngine.Instance.resourceWood = DebugEngine.Instance.resourceGold = startingResources;
+            Context.Me.ResourceManager.Initialize();
+        }
         Click("Start");
         Player.Run(1f);
         Click("FixedDays");

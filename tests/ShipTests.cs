@@ -21,7 +21,7 @@ public class ShipTests
     [Fact]
     public void GivingTheWholeCostBuildsTheShipToVictory()
     {
-        Game.StartNewGame();
+        Game.StartNewGame(50);
         OpenShipPopup();
         Game.Click("ShipWood");
         Assert.Equal("5/50", Game.Text("ShipWoodText"));
@@ -50,7 +50,7 @@ public class ShipTests
     [Fact]
     public void AGiftWithoutTheResourceIsRefused()
     {
-        Game.StartNewGame();
+        Game.StartNewGame(50);
         Game.Click("Warrior");
         Game.Click("Warrior");
         Player.Run(0.5f);
