@@ -1,0 +1,73 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+public class TrainingTests
+{
+    static Entity[] Friendly(string typeId)
+    {
+        return Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.Where(e => e.TypeId == typeId && e.GO.activeInHierarchy).ToArray();
+    }
+
+    [Fact]
+    public void VillagerAndWarriorButtonsTrainUnitsForTheirCost()
+    {
+        Game.StartNewGame();
+        var resources = Context.Me.ResourceManager;
+        int food = resources.ResourceFood, wood = resources.ResourceWood;
+
+        Game.Click("Villager");
+        Game.Click("Warrior");
+        Game.Click("Archer");
+        Player.Run(0.5f);
+
+        Entity villager = Friendly("charVillager").Single();
+        Entity warrior = Friendly("charWarrior").Single();
+        Assert.Empty(Friendly("charArcherWoman"));
+        Assert.Equal("Unlock full version to train Archers!", Game.Text("NotificationText"));
+        Assert.Equal(food - 10 - 15, resources.ResourceFood);
+        Assert.Equal(wood - 5, resources.ResourceWood);
+        Assert.Equal("2/2", Game.Text("PopulationValue"));
+
+        Assert.True(villager.Position.magnitude < 5f);
+        Assert.Equal("Villager", villager.Get<ViewComponent>().ViewGO.name);
+        Assert.NotNull(villager.GO.GetComponent<NavMeshAgent>());
+        Assert.Equal(TeamID.Friendly, villager.TeamId);
+        Assert.Equal(50f, villager.Get<HealthComponent>().CurHealth);
+        Assert.Equal(120f, warrior.Get<HealthComponent>().CurHealth);
+        Assert.Equal(12f, warrior.Get<WeaponComponent>().AttackPower);
+        Assert.Equal(WeaponType.Melee, warrior.Get<WeaponComponent>().WeaponType);
+        Assert.Empty(Game.Errors());
+    }
+
+    [Fact]
+    public void PopulationLimitStopsTrainingUntilAHouseIsBuilt()
+    {
+        Game.StartNewGame();
+        var resources = Context.Me.ResourceManager;
+        var population = Context.Me.PopulationManager;
+
+        Game.Click("Villager");
+        Game.Click("Villager");
+        Game.Click("Villager");
+        Player.Run(0.5f);
+        Assert.Equal(2, Friendly("charVillager").Length);
+        Assert.Equal(10, resources.ResourceFood);
+        Assert.Equal("Build more houses!", Game.Text("NotificationText"));
+
+        Game.Click("Building");
+        Player.Run(0.5f);
+        Game.Click("House");
+        Player.Run(2f);
+        Assert.Equal(2 + 3, population.PopulationMax);
+
+        Game.Click("Villager");
+        Game.Click("Villager");
+        Player.Run(0.5f);
+        Assert.Equal(3, Friendly("charVillager").Length);
+        Assert.Equal(0, resources.ResourceFood);
+        Assert.Equal("3/5", Game.Text("PopulationValue"));
+        Assert.Empty(Game.Errors());
+    }
+}
