@@ -77,11 +77,12 @@ namespace UnityEngine
 
     public static partial class Player
     {
-        // A tap as a finger or mouse does it: button 0 pressed at (x, y) for one frame, released the next (well under the game's 0.25 s tap threshold).
+        // A tap as a finger or mouse does it: button 0 pressed at (x, y), held a frame, released the next (well under the game's 0.25 s tap threshold).
         public static void Tap(float x, float y)
         {
             SetMouse(x, y);
             Input.SetButton(0, true);
+            Step();
             Step();
             Input.SetButton(0, false);
             Step();
