@@ -51,6 +51,12 @@ public class OptionsTests
         Player.Run(1f);
         Player.TapWorld(3f, -3f);
         Player.Run(2.5f);
+        Assert.StartsWith("Click the camera icon", Game.Text("TutorialText"));
+
+        Game.Click("PlayerViewToggle");
+        Player.Run(2.5f);
+        Game.Click("PlayerViewToggle");
+        Player.Run(2.5f);
         Assert.StartsWith("That's it!", Game.Text("TutorialText"));
     }
 }
