@@ -85,8 +85,9 @@ public class ScreenGameHUDController : ScreenControllerBase {
 	{
 		if (EntityUtils.IsValid(lastHireableEntity))
 		{
+			Entity hireableEntity = lastHireableEntity;
 			Context.Me.EventManager.SendEvent(EventId.EntityHireRequested, lastHireableEntity);
-			CapturableComponent captureComponent = lastHireableEntity.Get<CapturableComponent>();
+			CapturableComponent captureComponent = hireableEntity.Get<CapturableComponent>();
 			ShowButton("HireTargetButton", !captureComponent.IsCaptured);
 		}
 		else
