@@ -107,17 +107,4 @@ namespace FlowCanvas.Nodes
     public abstract class EventNode : FlowNode { }
 
     public abstract class FlowControlNode : FlowNode { }
-
-    // Relay: a flow into "In" goes out of "0", "1", ... (portCount outputs) in order.
-    public class Split : FlowControlNode
-    {
-        public int portCount = 2;
-
-        protected override void RegisterPorts()
-        {
-            var outs = new FlowOutput[Mathf.Max(portCount, 1)];
-            for (var i = 0; i < outs.Length; i++) outs[i] = AddFlowOutput(i.ToString());
-            AddFlowInput("In", f => { foreach (var o in outs) o.Call(f); });
-        }
-    }
 }
