@@ -44,7 +44,7 @@ namespace FlowCanvas
     {
         public T serializedValue { get; set; }
         public T value { get { return serializedValue; } }
-        internal override void SetText(string text) { serializedValue = (T)GraphText.ConvertText(text, typeof(T)); }
+        internal override void SetText(string text) { serializedValue = (T)View.Convert(text, typeof(T), null); }
     }
 
     public abstract class FlowNode : Node

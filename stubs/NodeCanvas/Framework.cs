@@ -114,7 +114,7 @@ namespace NodeCanvas.Framework
         internal override void SetText(string text)
         {
             if (text.StartsWith("$")) name = text.Substring(1);
-            else { name = null; plain = (T)GraphText.ConvertText(text, typeof(T)); }
+            else { name = null; plain = (T)View.Convert(text, typeof(T), null); }
         }
 
         public static implicit operator BBParameter<T>(T value) { return new BBParameter<T>(value); }
