@@ -33,11 +33,6 @@ public class CombatTests
         return Context.Me.TeamManager.GetTeam(TeamID.Enemy).EntityList.Where(e => e.TypeId == "charEnemy" && e.IsActive).ToList();
     }
 
-    static Entity Friendly(string typeId)
-    {
-        return Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.First(e => e.TypeId == typeId);
-    }
-
     static bool ShowsHealthBar(Entity entity)
     {
         HealthComponent health = entity.Get<HealthComponent>();
@@ -61,7 +56,7 @@ public class CombatTests
         Assert.All(wave, e => Assert.False(e.IsActive));
         Assert.Equal(wave.Count, Context.Me.StatsManager.GetCurrentStat("stat_enemiesDefeated"));
         HealthComponent chief = Context.Me.PlayerManager.Player.Get<HealthComponent>();
-        HealthComponent tower = Friendly("bldArcherTower").Get<HealthComponent>();
+        HealthComponent tower = Game.Friendly("bldArcherTower").First().Get<HealthComponent>();
         Assert.True(chief.CurHealth < chief.MaxHealth || tower.CurHealth < tower.MaxHealth);
 
         Player.Run(5f);
@@ -102,9 +97,10 @@ public class CombatTests
         StartGame(1, 30);
         DebugEngine.Instance.enemyAttack = 1000f;
         DebugEngine.Instance.enemyHealth = 10000f;
+        Entity townCenter = Game.Friendly("bldTownCenter").First();
 
         Player.Run(20f);
-        Assert.False(Friendly("bldTownCenter").IsActive);
+        Assert.False(townCenter.IsActive);
         Assert.Equal("Defeat", Game.Text("TitleText"));
         Assert.Equal(1, ES2.Load<int>("stats_all_time.sav?tag=stat_gamesLost"));
         Assert.Empty(Game.Errors());
@@ -114,7 +110,7 @@ public class CombatTests
     public void ATowerShootsItsAttackerFirstElseTheNearestEnemyInSight()
     {
         StartGame(30, 30);
-        Entity tower = Friendly("bldArcherTower");
+        Entity tower = Game.Friendly("bldArcherTower").First();
         TargetComponent targeting = tower.Get<TargetComponent>();
         var hits = new List<float>();
         Context.Me.EventManager.RegisterObserver(EventId.EntityDamaged, (id, args) =>
@@ -176,7 +172,7 @@ public class CombatTests
         });
 
         Hold(raider, new Vector3(0f, 0f, -11f), Vector3.forward, 1.5f);
-        Assert.Same(Friendly("bldArcherTower"), raider.Get<TargetComponent>().Target);
+        Assert.Same(Game.Friendly("bldArcherTower").First(), raider.Get<TargetComponent>().Target);
         Hold(raider, new Vector3(0f, 0f, -7.5f), Vector3.back, 1.5f);
         Assert.Empty(swings);
 

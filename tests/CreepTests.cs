@@ -9,17 +9,8 @@ public class CreepTests
     static MobPointBehavior SpawnedMobPoint(string name)
     {
         var point = Context.Me.LevelManager.CreepSpawnRoot.transform.Find(name).GetComponent<MobPointBehavior>();
-        RunUntil(() => EntityUtils.IsValidAndAlive(point.Entity), 20f);
-        Assert.True(EntityUtils.IsValidAndAlive(point.Entity), name + " spawned nothing");
+        Game.RunUntil(() => EntityUtils.IsValidAndAlive(point.Entity), 20f);
         return point;
-    }
-
-    static void RunUntil(Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.5f)
-        {
-            Player.Run(0.5f);
-        }
     }
 
     // The selected chief is sent at the creep by tapping it, again each second (it wanders), until done.
@@ -108,7 +99,7 @@ public class CreepTests
         Assert.True(chief.Get<HealthComponent>().isAtBase);
 
         Player.TapWorld(22f, -22f);
-        RunUntil(() => Context.Me.TriggerZoneManager.IsMineCaptured, 15f);
+        Game.RunUntil(() => Context.Me.TriggerZoneManager.IsMineCaptured, 15f);
 
         Assert.Equal("Crystal Mine Captured!", Game.Text("NotificationText"));
         Assert.False(chief.Get<HealthComponent>().isAtBase);

@@ -80,6 +80,21 @@ public static class Game
         return go.GetComponent<UnityEngine.UI.Text>().text;
     }
 
+    // The active friendly entities of that type, oldest first.
+    public static Entity[] Friendly(string typeId)
+    {
+        return Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.Where(e => e.TypeId == typeId && e.GO.activeInHierarchy).ToArray();
+    }
+
+    public static void RunUntil(Func<bool> done, float maxSeconds)
+    {
+        for (float t = 0f; t < maxSeconds && !done(); t += 0.1f)
+        {
+            Player.Run(0.1f);
+        }
+        Assert.True(done(), "still waiting after " + maxSeconds + " s");
+    }
+
     public static IEnumerable<string> Errors()
     {
         return Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception"));

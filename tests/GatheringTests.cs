@@ -12,18 +12,15 @@ public class GatheringTests
         DebugEngine.Instance.spawnEnemies = false;
     }
 
-    static Entity Friendly(string typeId)
+    // Such a game with a farm built from the Building button and a villager trained.
+    static void StartGameWithAFarmAndAVillager()
     {
-        return Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.Last(e => e.TypeId == typeId);
-    }
-
-    static void RunUntil(Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0f; t < maxSeconds && !done(); t += 0.1f)
-        {
-            Player.Run(0.1f);
-        }
-        Assert.True(done(), "still waiting after " + maxSeconds + " s");
+        StartGameWithoutEnemies();
+        Game.Click("Building");
+        Player.Run(0.5f);
+        Game.Click("Farm");
+        Player.Run(0.5f);
+        Game.Click("Villager");
     }
 
     // Taps an empty site and builds on it from the build popup.
@@ -38,27 +35,22 @@ public class GatheringTests
     [Fact]
     public void VillagerBringsFoodFromTheFarmAndGoesBack()
     {
-        StartGameWithoutEnemies();
-        Game.Click("Building");
-        Player.Run(0.5f);
-        Game.Click("Farm");
-        Player.Run(0.5f);
-        Game.Click("Villager");
-        Entity farm = Friendly("bldFarm");
-        Entity villager = Friendly("charVillager");
+        StartGameWithAFarmAndAVillager();
+        Entity farm = Game.Friendly("bldFarm").Last();
+        Entity villager = Game.Friendly("charVillager").Last();
         BuildingResourceComponent farmResource = farm.Get<BuildingResourceComponent>();
         CharacterResourceComponent carried = villager.Get<CharacterResourceComponent>();
         int food = Context.Me.ResourceManager.ResourceFood;
         int collected = Context.Me.StatsManager.GetCurrentStat(StatsManager.STAT_RES_FOOD_COLLECTED);
 
-        RunUntil(() => Context.Me.ResourceManager.ResourceFood > food, 15f);
+        Game.RunUntil(() => Context.Me.ResourceManager.ResourceFood > food, 15f);
 
         int brought = Context.Me.ResourceManager.ResourceFood - food;
         Assert.Equal(food + brought + "", Game.Text("FoodValue"));
         Assert.Equal(farmResource.ResourceMaxAmount - brought, farmResource.ResourceCurrentAmount);
         Assert.Equal(collected + brought, Context.Me.StatsManager.GetCurrentStat(StatsManager.STAT_RES_FOOD_COLLECTED));
         Assert.Contains("text Text \"+" + brought + "\"", Game.Screen());
-        Assert.Same(Friendly("bldTownCenter"), carried.ResourceStorageSiteEntity);
+        Assert.Same(Game.Friendly("bldTownCenter").Last(), carried.ResourceStorageSiteEntity);
         Assert.Same(villager, farmResource.Worker);
 
         float atStorage = (villager.Position - farm.Position).magnitude;
@@ -80,35 +72,30 @@ public class GatheringTests
         BuildAt(-11f, 0f, "Farm");      // 5 from the lumberyard, 11 from the town center
         BuildAt(-11f, 6f, "Mill");      // 6 from the farm
         Game.Click("Villager");
-        CharacterResourceComponent carried = Friendly("charVillager").Get<CharacterResourceComponent>();
+        CharacterResourceComponent carried = Game.Friendly("charVillager").Last().Get<CharacterResourceComponent>();
 
-        RunUntil(() => carried.ResourceStorageSiteEntity != null, 15f);
+        Game.RunUntil(() => carried.ResourceStorageSiteEntity != null, 15f);
 
-        Assert.Same(Friendly("bldFarm"), carried.ResourceSiteEntity);
-        Assert.Same(Friendly("bldMill"), carried.ResourceStorageSiteEntity);
+        Assert.Same(Game.Friendly("bldFarm").Last(), carried.ResourceSiteEntity);
+        Assert.Same(Game.Friendly("bldMill").Last(), carried.ResourceStorageSiteEntity);
     }
 
     [Fact]
     public void UsedUpSiteGoesAwayAndItsVillagerTakesTheNextSite()
     {
-        StartGameWithoutEnemies();
-        Game.Click("Building");
-        Player.Run(0.5f);
-        Game.Click("Farm");
-        Player.Run(0.5f);
-        Game.Click("Villager");
-        Entity farm = Friendly("bldFarm");
-        CharacterResourceComponent carried = Friendly("charVillager").Get<CharacterResourceComponent>();
-        RunUntil(() => carried.ResourceSiteEntity == farm, 3f);
+        StartGameWithAFarmAndAVillager();
+        Entity farm = Game.Friendly("bldFarm").Last();
+        CharacterResourceComponent carried = Game.Friendly("charVillager").Last().Get<CharacterResourceComponent>();
+        Game.RunUntil(() => carried.ResourceSiteEntity == farm, 3f);
         farm.Get<BuildingResourceComponent>().SetResourceAmount(1);
         Game.Click("Building");
         Player.Run(0.5f);
         Game.Click("Tree");
-        Entity tree = Friendly("bldTree");
+        Entity tree = Game.Friendly("bldTree").Last();
         bool becameIdle = false;
         Context.Me.EventManager.RegisterObserver(EventId.VillagerBecameIdle, (id, args) => becameIdle |= args.Entity == carried.Entity);
 
-        RunUntil(() => carried.ResourceSiteEntity == tree, 15f);
+        Game.RunUntil(() => carried.ResourceSiteEntity == tree, 15f);
 
         Assert.True(becameIdle);
         Assert.False(EntityUtils.IsValidAndAlive(farm));

@@ -10,11 +10,6 @@ public class NewGameTests
         return Player.AllSceneObjects().First(o => o.name == name);
     }
 
-    static Entity Friendly(string typeId)
-    {
-        return Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.FirstOrDefault(e => e.TypeId == typeId && e.GO.activeInHierarchy);
-    }
-
     [Fact]
     public void FixedDaysStartsAVillageWithTheHud()
     {
@@ -32,9 +27,9 @@ public class NewGameTests
         Assert.True(me.LevelManager.LevelRootGo.activeSelf);
         Assert.False(me.LevelManager.MainMenuLevelRootGo.activeSelf);
 
-        Assert.Equal(Vector3.zero, Friendly("bldTownCenter").Position);
-        Assert.Equal(new Vector3(0f, 0f, -6f), Friendly("bldArcherTower").Position);
-        Assert.NotNull(Friendly("bldBuildingSite"));
+        Assert.Equal(Vector3.zero, Game.Friendly("bldTownCenter").FirstOrDefault().Position);
+        Assert.Equal(new Vector3(0f, 0f, -6f), Game.Friendly("bldArcherTower").FirstOrDefault().Position);
+        Assert.NotNull(Game.Friendly("bldBuildingSite").FirstOrDefault());
         Entity chief = me.PlayerManager.Player;
         Assert.Equal("charPlayer", chief.TypeId);
         Assert.Same(chief, me.SelectionManager.SelectedEntity);

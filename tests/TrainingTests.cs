@@ -5,11 +5,6 @@ using Xunit;
 
 public class TrainingTests
 {
-    static Entity[] Friendly(string typeId)
-    {
-        return Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.Where(e => e.TypeId == typeId && e.GO.activeInHierarchy).ToArray();
-    }
-
     [Fact]
     public void VillagerAndWarriorButtonsTrainUnitsForTheirCost()
     {
@@ -22,9 +17,9 @@ public class TrainingTests
         Game.Click("Archer");
         Player.Run(0.5f);
 
-        Entity villager = Friendly("charVillager").Single();
-        Entity warrior = Friendly("charWarrior").Single();
-        Assert.Empty(Friendly("charArcherWoman"));
+        Entity villager = Game.Friendly("charVillager").Single();
+        Entity warrior = Game.Friendly("charWarrior").Single();
+        Assert.Empty(Game.Friendly("charArcherWoman"));
         Assert.Equal("Unlock full version to train Archers!", Game.Text("NotificationText"));
         Assert.Equal(food - 10 - 15, resources.ResourceFood);
         Assert.Equal(wood - 5, resources.ResourceWood);
@@ -52,7 +47,7 @@ public class TrainingTests
         Game.Click("Villager");
         Game.Click("Villager");
         Player.Run(0.5f);
-        Assert.Equal(2, Friendly("charVillager").Length);
+        Assert.Equal(2, Game.Friendly("charVillager").Length);
         Assert.Equal(10, resources.ResourceFood);
         Assert.Equal("Build more houses!", Game.Text("NotificationText"));
 
@@ -65,7 +60,7 @@ public class TrainingTests
         Game.Click("Villager");
         Game.Click("Villager");
         Player.Run(0.5f);
-        Assert.Equal(3, Friendly("charVillager").Length);
+        Assert.Equal(3, Game.Friendly("charVillager").Length);
         Assert.Equal(0, resources.ResourceFood);
         Assert.Equal("3/5", Game.Text("PopulationValue"));
         Assert.Empty(Game.Errors());
