@@ -118,7 +118,7 @@ public class ScreenHealthBarController : ScreenControllerBase {
                     healthbarPool.Push(hbw);
                     healthBarList.RemoveAt(index);
 
-                    hbw.HealthBarGO.SetActive(false);
+                    hbw.Reset();
                 }
                 break;
             }

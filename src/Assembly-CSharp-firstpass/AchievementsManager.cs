@@ -30,11 +30,11 @@ public class AchievementsManager : ManagerBase {
             Engine.Instance.ManageriOS.SubmitAchievement(100f, "vikingvillage.achievement.survived.days.1");
         }
         else if (daysSurvived <= 5) {
-            progress = daysSurvived / 5f;
+            progress = daysSurvived / 5f * 100f;
             Engine.Instance.ManageriOS.SubmitAchievement(progress, "vikingvillage.achievement.survived.days.5");
         }
         else if (daysSurvived <= 10) {
-            progress = daysSurvived / 10f;
+            progress = daysSurvived / 10f * 100f;
             Engine.Instance.ManageriOS.SubmitAchievement(progress, "vikingvillage.achievement.survived.days.10");
         }
     }

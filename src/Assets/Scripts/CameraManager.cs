@@ -40,6 +40,10 @@ public class CameraManager : ManagerBase {
     private float lastOrthoSize = -1;
     private Vector3 lastOrthoCamPos = Vector3.zero;
 
+    private float currentVelocity = 0f;
+    private Vector3 currentCamContainerVelocity = Vector3.zero;
+    private Vector3 currentVelocityPos = Vector3.zero;
+
     public override void Initialize() {
         isTweening = false;
         cameraContainer = GameObject.Find("CameraContainer");
@@ -213,12 +217,10 @@ public class CameraManager : ManagerBase {
             if (!Context.Me.InputManager.IsMoreThanOneTouchPresent()) {
                 followOrthoSize = Mathf.Clamp(camera.orthographicSize, MIN_VALID_PLAYER_ORTHOGRAPHIC_SIZE, MAX_VALID_PLAYER_ORTHOGRAPHIC_SIZE);
 
-                float currentVelocity = 0f;
                 followOrthoSize = Mathf.SmoothDamp(camera.orthographicSize, followOrthoSize, ref currentVelocity, 0.1f);
                 camera.orthographicSize = followOrthoSize;
             }
 
-            Vector3 currentCamContainerVelocity = Vector3.zero;
             followPosition = Vector3.SmoothDamp(cameraContainer.transform.position, followPosition, ref currentCamContainerVelocity, 0.1f);
             cameraContainer.transform.position = followPosition;
         }
@@ -241,7 +243,6 @@ public class CameraManager : ManagerBase {
             float height = DebugEngine.Instance.thirdPersonCamHeight;
             Vector3 followPosition = playerTransform.position - distance * playerTransform.forward + Vector3.up * height;
 
-            Vector3 currentVelocityPos = Vector3.zero;
             followPosition = Vector3.SmoothDamp(camera.transform.position, followPosition, ref currentVelocityPos, 0.12f);
 
             Quaternion lookAt;

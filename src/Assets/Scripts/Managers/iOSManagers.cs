@@ -143,6 +143,7 @@ public class iOSManagers
 
         try
         {
+            GameCenterManager.OnAuthFinished -= OnAuthFinished;
             GameCenterManager.OnAuthFinished += OnAuthFinished;
             GameCenterManager.Init();
         }
@@ -331,6 +332,7 @@ public class iOSManagers
         if(!IsiCloudReady)
             return;
 
+        save.ActionDataLoaded -= HandleActionDataLoaded;
         save.ActionDataLoaded += HandleActionDataLoaded;
         save.LoadData();
     }

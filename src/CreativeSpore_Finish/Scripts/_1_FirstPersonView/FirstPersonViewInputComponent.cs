@@ -99,6 +99,7 @@ public class FirstPersonViewInputComponent : InputComponentBase
             {
                 inputState = InputState.Pressed;
                 tapFirstPos = screenPosition;
+                tapReleasePos = screenPosition;
                 isTapPressed = true;
                 tapTimer = 0f;
             }
@@ -146,6 +147,7 @@ public class FirstPersonViewInputComponent : InputComponentBase
         shootRaycastTimer += dt;
         if (shootRaycastTimer >= SHOOT_RAYCAST_TIME)
         {
+            float elapsed = shootRaycastTimer;
             shootRaycastTimer = 0f;
 
             Entity entity = null;
@@ -157,7 +159,7 @@ public class FirstPersonViewInputComponent : InputComponentBase
                 {
                     if (isAutoShootEnabled)
                     {
-                        autoShootTimer += dt;
+                        autoShootTimer += elapsed;
                         if (autoShootTimer >= AUTO_SHOOT_TIME)
                         {
                             autoShootTimer = 0f;
@@ -184,6 +186,13 @@ public class FirstPersonViewInputComponent : InputComponentBase
         if (length > 0)
         {
             hit = hitResults[0];
+            for (int i = 1; i < length; i++)
+            {
+                if (hitResults[i].distance < hit.distance)
+                {
+                    hit = hitResults[i];
+                }
+            }
             EntityRef entityRef = hit.collider.transform.root.GetComponent<EntityRef>();
             if (entityRef != null)
             {

@@ -74,6 +74,7 @@ public class TutorialManager : ManagerBase, ISaveable {
 				if (!DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform && Utils.IsNonMobilePlatform()) {
 					// Skip this state
 					this.SwitchState(TutorialState.Ended);
+					return;
 				}
 				this.tutorialTime = 2.0f;
 				break;
@@ -82,6 +83,7 @@ public class TutorialManager : ManagerBase, ISaveable {
 				if (!DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform && Utils.IsNonMobilePlatform()) {
 					// Skip this state
 					this.SwitchState(TutorialState.Ended);
+					return;
 				}
 				this.tutorialTime = 4.0f;
 				break;
@@ -163,6 +165,7 @@ public class TutorialManager : ManagerBase, ISaveable {
 			for (int i = 0; i < friendlyEntities.Count; i++) {
 				Entity entity = friendlyEntities[i];
 				if (EntityUtils.IsBuilding(entity) && !EntityUtils.IsBuildingType(entity, BuildingType.EmptySite, TeamID.Friendly) && !EntityUtils.IsBuildingType(entity, BuildingType.TownCenter, TeamID.Friendly) && !EntityUtils.IsBuildingType(entity, BuildingType.BaseTurret, TeamID.Friendly)) {
+					this.ShowSiteSelector(false);
 					this.SwitchState(TutorialState.Villager);
 					return;
 				}
