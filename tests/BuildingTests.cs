@@ -27,6 +27,9 @@ public class BuildingTests
         Assert.False(Game.Shows("BuildPopup"));
         Assert.NotNull(BuildingAt("bldHouse", -6f, 0f));
         Assert.Null(BuildingAt("bldBuildingSite", -6f, 0f));
+        Assert.Null(BuildingAt("bldBuildingSite", -11f, 0f));
+        Game.Click("Building");
+        Player.Run(0.5f);
         Assert.NotNull(BuildingAt("bldBuildingSite", -11f, 0f));
         Assert.Equal(new[] { 30, 20, 25 }, new[] { resources.ResourceFood, resources.ResourceWood, resources.ResourceGold });
         Assert.Equal(5, Context.Me.PopulationManager.PopulationMax);
@@ -52,12 +55,18 @@ public class BuildingTests
         Player.Run(2f);
         Assert.NotNull(BuildingAt("bldBarracks", 6f, 0f));
 
+        Game.Click("Building");
+        Player.Run(0.5f);
+        Game.Click("Cancel");
+        Player.Run(0.5f);
         Player.TapWorld(0f, 6f);
         Player.Run(0.5f);
         Game.Click("ArcherTower");
         Player.Run(2f);
 
         Assert.Null(BuildingAt("bldArcherTower", 0f, 6f));
+        Game.Click("Building");
+        Player.Run(0.5f);
         Assert.NotNull(BuildingAt("bldBuildingSite", 0f, 6f));
         Assert.Equal(new[] { 30, 10, 20 }, new[] { resources.ResourceFood, resources.ResourceWood, resources.ResourceGold });
         Assert.Equal("Need 20 Wood!", Game.Text("NotificationText"));
@@ -74,6 +83,10 @@ public class BuildingTests
 
         BuildingAt("bldHouse", -6f, 0f).Get<HealthComponent>().Die();
         Player.Run(2f);
+        Game.Click("Building");
+        Player.Run(0.5f);
+        Game.Click("Cancel");
+        Player.Run(0.5f);
 
         Assert.NotNull(BuildingAt("bldBuildingSite", -6f, 0f));
         Assert.Null(BuildingAt("bldBuildingSite", -11f, 0f));
@@ -84,5 +97,6 @@ public class BuildingTests
         Player.TapWorld(-3f, 3f);
         Player.Run(0.5f);
         Assert.False(Game.Shows("BuildPopup"));
+        Assert.Null(BuildingAt("bldBuildingSite", -6f, 0f));
     }
 }

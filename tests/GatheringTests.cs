@@ -23,9 +23,13 @@ public class GatheringTests
         Game.Click("Villager");
     }
 
-    // Taps an empty site and builds on it from the build popup.
+    // Shows the sites with the Building button, taps an empty site and builds on it from the build popup.
     static void BuildAt(float x, float z, string button)
     {
+        Game.Click("Building");
+        Player.Run(0.5f);
+        Game.Click("Cancel");
+        Player.Run(0.5f);
         Player.TapWorld(x, z);
         Player.Run(1f);
         Game.Click(button);
@@ -52,6 +56,7 @@ public class GatheringTests
         Assert.Contains("text Text \"+" + brought + "\"", Game.Screen());
         Assert.Same(Game.Friendly("bldTownCenter").Last(), carried.ResourceStorageSiteEntity);
         Assert.Same(villager, farmResource.Worker);
+        Assert.Equal(1, Context.Me.StatsManager.GetCurrentStat(StatsManager.STAT_FARMS_BUILT));
 
         float atStorage = (villager.Position - farm.Position).magnitude;
         Player.Run(2.5f);

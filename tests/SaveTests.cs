@@ -34,6 +34,7 @@ public class SaveTests
         Game.Click("Farm");
         Player.Run(2f);
         Game.Click("Villager");
+        Game.Click("Building");         // shows the sites again, as a continued game does
         Player.Run(3f);
         List<string> saved = GameState();
         Assert.Contains(saved, l => l.StartsWith("bldFarm 100 -6.0 0.0 True"));

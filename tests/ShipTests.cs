@@ -66,4 +66,34 @@ public class ShipTests
         Assert.Equal(0, Context.Me.ResourceManager.ResourceFood);
         Assert.Equal(0, PartsShown());
     }
+
+    [Fact]
+    public void AContinuedShipShowsEveryPartBuiltSoFar()
+    {
+        Game.StartNewGame(50);
+        OpenShipPopup();
+        for (int i = 0; i < 10; i++)
+        {
+            Game.Click("ShipFood");
+            Game.Click("ShipWood");
+        }
+        Player.SendMessageToAll("OnApplicationQuit");
+        Game.Start(false);
+        Game.Click("ContinueGame");
+        Player.Run(1f);
+        if (Game.Shows("InfoPopup"))
+        {
+            Game.Click("Close");
+            Player.Run(1f);
+        }
+
+        OpenShipPopup();
+        for (int i = 0; i < 5; i++)
+        {
+            Game.Click("ShipStone");
+        }
+
+        Assert.Equal("25/50", Game.Text("ShipStoneText"));
+        Assert.Equal(4, PartsShown());
+    }
 }

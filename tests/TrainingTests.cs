@@ -63,6 +63,33 @@ public class TrainingTests
         Assert.Equal(3, Game.Friendly("charVillager").Length);
         Assert.Equal(0, resources.ResourceFood);
         Assert.Equal("3/5", Game.Text("PopulationValue"));
+
+        // the chief takes no room, so his fall frees none
+        HealthComponent chief = Context.Me.PlayerManager.Player.Get<HealthComponent>();
+        chief.TakeDamage(chief.MaxHealth, null);
+        Player.Run(0.5f);
+        Assert.Equal("3/5", Game.Text("PopulationValue"));
         Assert.Empty(Game.Errors());
+    }
+
+    [Fact]
+    public void AHouseLostPastTheGameMaximumLeavesTheMaximum()
+    {
+        Game.StartNewGame();
+        DebugEngine.Instance.spawnEnemies = false;
+        for (int i = 0; i < 17; i++)    // 2 + 16 houses of 3 make the game's maximum of 50; the 17th goes past it
+        {
+            Context.Me.EventManager.SendEvent(EventId.UIDebugFullResourcesClicked);
+            Game.Click("Building");
+            Game.Click("House");
+            Player.Run(0.5f);
+        }
+        Assert.Equal(17, Game.Friendly("bldHouse").Length);
+        Assert.Equal(50, Context.Me.PopulationManager.PopulationMax);
+
+        Game.Friendly("bldHouse").Last().Get<HealthComponent>().Die();
+        Player.Run(0.5f);
+
+        Assert.Equal(50, Context.Me.PopulationManager.PopulationMax);
     }
 }

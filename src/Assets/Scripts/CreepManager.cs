@@ -89,7 +89,9 @@ public class CreepManager : ManagerBase, ISaveable {
             MobPointBehavior mobPoint = mobPoints[i];
             if (mobPoint.Entity == null && mobPoint.respawnTimer <= 0) {
                 SpawnMob(mobPoint);
-                break;
+                if (mobPoint.Entity != null) {
+                    break;
+                }
             }
         }
     }

@@ -50,6 +50,7 @@ namespace ParadoxNotion.Services.Actions
                             Vector3 posDiff = (resourceSite.Position - entity.Position).normalized;
                             posDiff.y = 0;
                             Quaternion look = Quaternion.LookRotation(posDiff, Vector3.up);
+                            entity.GO.transform.rotation = Quaternion.RotateTowards(entity.GO.transform.rotation, look, 180f * dt);
                         }
                     }
                 }

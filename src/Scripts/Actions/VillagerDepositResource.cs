@@ -65,6 +65,11 @@ namespace ParadoxNotion.Services.Actions
 
         protected override void OnUpdate()
         {
+            if (!EntityUtils.IsValid(blackboard.GetEntity()))
+            {
+                EndAction(false);
+                return;
+            }
             actionTimer -= Time.deltaTime;
             if (actionTimer <= 0f && state != ResourceCollectionState.LastState)
             {

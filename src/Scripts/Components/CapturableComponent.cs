@@ -143,7 +143,7 @@ public class CapturableComponent : EntityComponentBase
                 break;
         }
 
-        if (!IsCaptured)
+        if (!IsCaptured && characterType != CharacterType.Nothing && Entity.Get<CharacterComponent> ().CharacterType == characterType)
         {
             Entity.Get<HealthComponent> ().SetCurHealth (Entity.Get<HealthComponent> ().MaxHealth);
             Utils.SwitchToTeam (TeamID.Friendly, Entity);

@@ -80,9 +80,10 @@ public class FinalShipManager : ManagerBase, ISaveable {
 			int amount = args.IntValue;
 			ResourceType resourceType = args.ResourceType;
 			if (Context.Me.ResourceManager.IsCostAffordable(amount, resourceType)) {
+				int curResource = GetCurResource(resourceType);
 				bool addedResource = TryAddCurResource(amount, resourceType);
 				if (addedResource) {
-					Context.Me.ResourceManager.TryConsumingResources(amount, resourceType);
+					Context.Me.ResourceManager.TryConsumingResources(GetCurResource(resourceType) - curResource, resourceType);
 				}
 			}
 			break;
@@ -117,6 +118,9 @@ public class FinalShipManager : ManagerBase, ISaveable {
 		int partsBuilt = Mathf.FloorToInt(percent / partSize) - 1;
 		Context.Me.EventManager.SendEvent(EventId.FinalShipBuildPercent, Mathf.CeilToInt(percent * 100f));
 		if (lastPartBuilt != partsBuilt && partsBuilt >= 0 && partsBuilt < shipParts.Count) {
+			for (int i = 0; i < partsBuilt; i++) {
+				shipParts[i].SetActive(true);
+			}
 			var go = shipParts[partsBuilt];
 			if (go != null && go.activeSelf == false) {
 				go.SetActive(true);

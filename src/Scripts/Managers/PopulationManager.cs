@@ -10,6 +10,9 @@ public class PopulationManager : ManagerBase
 	public int Population { get; private set; }
 	public int PopulationMax { get; private set; }
 
+	// PRIVATE FIELDS =======================================================
+	private int populationMaxUnclamped;
+
 	// METHODS ==============================================================
 	public override void RegisterEvents()
 	{
@@ -23,6 +26,7 @@ public class PopulationManager : ManagerBase
 	{
 		Population = 0;
 		PopulationMax = MIN_POPULATION;
+		populationMaxUnclamped = MIN_POPULATION;
 		UpdatePopulation(0);
 	}
 
@@ -42,7 +46,7 @@ public class PopulationManager : ManagerBase
 					{
 						var buildingRow = initEntity.Get<BuildingComponent>().DataVO;
 						int populationCapacity = buildingRow.PopulationCapacity;
-						PopulationMax -= populationCapacity;
+						populationMaxUnclamped -= populationCapacity;
 						ClampPopulationMax();
 						UpdatePopulation(0);
 					}
@@ -52,7 +56,7 @@ public class PopulationManager : ManagerBase
 					initEntity = args.Entity;
 					if (initEntity.TeamId == TeamID.Friendly)
 					{
-						delta = -1;
+						delta = -initEntity.Get<CharacterComponent>().CharacterRow.PopulationSpace;
 						UpdatePopulation(delta);
 					}
 				}
@@ -67,7 +71,7 @@ public class PopulationManager : ManagerBase
 					{
 						var buildingRow = initEntity.Get<BuildingComponent>().DataVO;
 						int populationCapacity = buildingRow.PopulationCapacity;
-						PopulationMax += populationCapacity;
+						populationMaxUnclamped += populationCapacity;
 						ClampPopulationMax();
 						UpdatePopulation(0);
 					}
@@ -85,7 +89,7 @@ public class PopulationManager : ManagerBase
 
 	private void ClampPopulationMax()
 	{
-		PopulationMax = Mathf.Clamp(PopulationMax, MIN_POPULATION, MAX_GAME_POPULATION);
+		PopulationMax = Mathf.Clamp(populationMaxUnclamped, MIN_POPULATION, MAX_GAME_POPULATION);
 	}
 
 	private void UpdatePopulation(int delta)

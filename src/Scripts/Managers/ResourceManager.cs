@@ -107,6 +107,7 @@ public class ResourceManager : ManagerBase, ISaveable
 			else if (eventId == EventId.EntityDied)
 			{
 				SetResourceMax(GetResourceMax(resourceType) - capacity, resourceType);
+				SetResource(GetResourceAmount(resourceType), resourceType);
 			}
 		}
 	}

@@ -203,6 +203,7 @@ public class GameComponentBase : MonoBehaviour
 
         ComponentList.Remove(component);
         Components.Remove(typeof(T));
+        component.UnregisterEvents();
         Destroy(component);
     }
 

@@ -204,6 +204,7 @@ public class BuildingManager : ManagerBase, ISaveable {
 
     private void HideBuildingSites() {
         if (ShowBuildingSites) {
+            ShowBuildingSites = false;
             RefreshSites();
         }
     }

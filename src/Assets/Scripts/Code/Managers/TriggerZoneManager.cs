@@ -50,7 +50,7 @@ public class TriggerZoneManager : ManagerBase {
 				zoneTeamId = TeamID.Friendly;
 				isBase = false;
 				// Gets called once first time entering the zone
-				if (!IsMineCaptured) {
+				if (!IsMineCaptured && entity.TeamId == zoneTeamId) {
 					IsMineCaptured = true;
 					Context.Me.EventManager.SendEvent(EventId.CrystalMineCaptured, true);
 				}

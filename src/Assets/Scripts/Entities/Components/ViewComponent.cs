@@ -74,8 +74,8 @@ public class ViewComponent : EntityComponentBase
         {
             index = Random.Range(0, row.PrefabArray.Count);
             assetName = row.PrefabArray[index];
-            PrefabIndex = index;
         }
+        PrefabIndex = index;
 
         if (!string.IsNullOrEmpty(assetName))
         {

@@ -23,6 +23,7 @@ public class AnimationComponent : EntityComponentBase
 
     private float currentSpeedPercent;
     private float speedPercentSetEndTime;
+    private float currentVelocity;
 
     private AnimationState animationState;
 
@@ -192,7 +193,6 @@ public class AnimationComponent : EntityComponentBase
         {
             MoveComponent move = Entity.Get<MoveComponent>();
             float speedPercent = move.IsMoving || HasThumbstickMoved ? 1f : 0f;
-            float currentVelocity = 0f;
             speedPercent = Mathf.SmoothDamp(Animator.GetFloat("SpeedPercent"), speedPercent, ref currentVelocity, 0.03f);
             Animator.SetFloat("SpeedPercent", speedPercent);
         }

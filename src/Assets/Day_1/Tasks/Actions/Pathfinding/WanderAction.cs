@@ -12,7 +12,7 @@ namespace NodeCanvas.Tasks.Actions
     {
         public bool wanderAroundCenter;
         public BBParameter<float> keepDistance = 0.1f;
-        public BBParameter<float> minWanderDistance = 5f; //no lower than 0.01 for sqrMagnitude
+        public BBParameter<float> minWanderDistance = 5f; //no lower than 0.01
         public BBParameter<float> maxWanderDistance = 20f;
         public BBParameter<float> percentWanderCancelChance = 0f;
         public bool repeat = true;
@@ -65,7 +65,7 @@ namespace NodeCanvas.Tasks.Actions
             else
             {
                 direction = destination - agent.transform.position;
-                while (direction.sqrMagnitude < minWander)
+                while (direction.magnitude < minWander)
                 {
                     destination = Random.insideUnitSphere * maxWander + agent.transform.position;
                     direction = destination - agent.transform.position;
