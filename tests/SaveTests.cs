@@ -54,13 +54,13 @@ public class SaveTests
         Game.Start();
         using (ES2Writer writer = ES2Writer.Create("vikingvillage.sav"))
         {
-            writer.Write("prod1.7");
+            writer.Write("prod1.8");
             writer.Save(false);
         }
         Game.Start(false);
         Game.Click("ContinueGame");
 
-        Assert.Contains("Error: Save game version mismatch - saved version: prod1.7, actual version: prod1.8", Game.Log);
+        Assert.Contains("Error: Save game version mismatch - saved version: prod1.8, actual version: prod1.9", Game.Log);
         Assert.True(Context.Me.IsGameActive);
         Assert.True(EntityUtils.IsValid(Context.Me.PlayerManager.Player));
         Assert.Equal(30, Context.Me.ResourceManager.ResourceFood);

@@ -6,7 +6,7 @@ public class SaveGameManager : ManagerBase {
 
     private const string fileName = "vikingvillage.sav";
 
-    private const string version = "prod1.8";
+    private const string version = "prod1.9";
 
     [SerializeField] private float lastGameSaveTime = 0.0f;
 
