@@ -55,10 +55,7 @@ public class BuildingTests
         Player.Run(2f);
         Assert.NotNull(BuildingAt("bldBarracks", 6f, 0f));
 
-        Game.Click("Building");
-        Player.Run(0.5f);
-        Game.Click("Cancel");
-        Player.Run(0.5f);
+        Game.ShowBuildingSites();
         Player.TapWorld(0f, 6f);
         Player.Run(0.5f);
         Game.Click("ArcherTower");
@@ -83,10 +80,7 @@ public class BuildingTests
 
         BuildingAt("bldHouse", -6f, 0f).Get<HealthComponent>().Die();
         Player.Run(2f);
-        Game.Click("Building");
-        Player.Run(0.5f);
-        Game.Click("Cancel");
-        Player.Run(0.5f);
+        Game.ShowBuildingSites();
 
         Assert.NotNull(BuildingAt("bldBuildingSite", -6f, 0f));
         Assert.Null(BuildingAt("bldBuildingSite", -11f, 0f));

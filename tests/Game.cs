@@ -58,6 +58,15 @@ public static class Game
         }
     }
 
+    // Shows the empty sites with the Building button and closes the build popup it opens, so that a site can be tapped.
+    public static void ShowBuildingSites()
+    {
+        Click("Building");
+        Player.Run(0.5f);
+        Click("Cancel");
+        Player.Run(0.5f);
+    }
+
     public static void Click(string name)
     {
         Assert.True(Player.Click(name), "nothing clickable named " + name);

@@ -23,13 +23,10 @@ public class GatheringTests
         Game.Click("Villager");
     }
 
-    // Shows the sites with the Building button, taps an empty site and builds on it from the build popup.
+    // Shows the sites, taps an empty site and builds on it from the build popup.
     static void BuildAt(float x, float z, string button)
     {
-        Game.Click("Building");
-        Player.Run(0.5f);
-        Game.Click("Cancel");
-        Player.Run(0.5f);
+        Game.ShowBuildingSites();
         Player.TapWorld(x, z);
         Player.Run(1f);
         Game.Click(button);
