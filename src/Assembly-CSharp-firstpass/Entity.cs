@@ -39,7 +39,7 @@ public class Entity : GameComponentBase {
         e.SetGO(go);
 
         e.GO.name = typeId;
-        e.GO.layer = LayerMask.NameToLayer("Clickable");
+        e.GO.layer = LayerMask.NameToLayer(Constants.LAYER_USER_INPUT);
 
         // Debug
         e.UpdateDebugInfo();

@@ -46,7 +46,7 @@ public class CameraManager : ManagerBase {
 
     public override void Initialize() {
         isTweening = false;
-        cameraContainer = GameObject.Find("CameraContainer");
+        cameraContainer = GameObject.Find(Constants.CAMERA_CONTAINER);
         cameraGO = Utils.FindGameObject(cameraContainer, CAMERA_NAME);
         camera = cameraGO.GetComponent<Camera>();
 

@@ -35,7 +35,7 @@ public class InputManager : ManagerBase
 	{
 		base.Initialize();
 
-		layerMask = LayerMask.GetMask("Clickable");
+		layerMask = LayerMask.GetMask(Constants.LAYER_USER_INPUT);
 	}
 
 	protected override void OnComponentAdded<T>(T component)
@@ -51,7 +51,7 @@ public class InputManager : ManagerBase
 		if (Physics.Raycast(ray, out hitInfo, 500f, layerMask))
 		{
 			var hitPosition = hitInfo.point;
-			if (hitInfo.collider.CompareTag("Ground"))
+			if (hitInfo.collider.CompareTag(Constants.TAG_GROUND))
 			{
 				//if we're tapping on the ground then clear the target
 				if (Context.Me.GameplayManager.IsTopDownView())

@@ -129,9 +129,9 @@ public class ResourceManager : ManagerBase, ISaveable
 
 		if (!iconsLoaded)
 		{
-			foodIcon = Resources.Load<Sprite>(string.Format("{0}{1}", "Sprites/", "FoodIcon"));
-			woodIcon = Resources.Load<Sprite>(string.Format("{0}{1}", "Sprites/", "WoodIcon"));
-			stoneIcon = Resources.Load<Sprite>(string.Format("{0}{1}", "Sprites/", "StoneIcon"));
+			foodIcon = Resources.Load<Sprite>(string.Format("{0}{1}", Constants.RESOURCES_SPRITES, "FoodIcon"));
+			woodIcon = Resources.Load<Sprite>(string.Format("{0}{1}", Constants.RESOURCES_SPRITES, "WoodIcon"));
+			stoneIcon = Resources.Load<Sprite>(string.Format("{0}{1}", Constants.RESOURCES_SPRITES, "StoneIcon"));
 			iconsLoaded = true;
 		}
 	}

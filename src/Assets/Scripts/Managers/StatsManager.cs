@@ -139,7 +139,7 @@ public class StatsManager : ManagerBase, ISaveable {
                         this.IncrementStat(STAT_WARRIORS_DEAD);
                     } else if (EntityUtils.IsVillager(deadEntity)) {
                         this.IncrementStat(STAT_VILLAGERS_DEAD);
-                    } else if (EntityUtils.HasTag(deadEntity, "Deer")) {
+                    } else if (EntityUtils.HasTag(deadEntity, Constants.ENTITY_TAG_DEER)) {
                         this.IncrementStat(STAT_DEERS_KILLED);
                     }
                 }

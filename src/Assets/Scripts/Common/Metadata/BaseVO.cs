@@ -9,7 +9,7 @@ public class BaseVO
 
 	public virtual void ParseRow(Row row)
 	{
-		Id = row.GetString("ID");
+		Id = row.GetString(Constants.METADATA_UID);
 	}
 
 	public static bool HasVO<T>(string voId) where T: BaseVO, new() {

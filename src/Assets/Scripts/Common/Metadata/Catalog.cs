@@ -21,7 +21,7 @@ public class Catalog
 			Row r = new Row();
 			foreach (string key in row.keys)
 			{
-				if (key.Equals("ID")) uid = row[key].str;
+				if (key.Equals(Constants.METADATA_UID)) uid = row[key].str;
 				r.AddValue(key, row[key]);
 			}
 			sheet.AddRow(uid, r);

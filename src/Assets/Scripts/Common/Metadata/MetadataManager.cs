@@ -22,10 +22,10 @@ public class MetadataManager
 			sheetVOmapping = new Dictionary<System.Type, string>();
 
 			// ADD ALL MetaData
-			AddSheet<EntityVO>("Entities");
-			AddSheet<CostVO>("Costs");
-			AddSheet<VfxVO>("VFX");
-			AddSheet<LevelVO>("Levels");
+			AddSheet<EntityVO>(Constants.SHEET_ENTITIES);
+			AddSheet<CostVO>(Constants.SHEET_COSTS);
+			AddSheet<VfxVO>(Constants.SHEET_VFX);
+			AddSheet<LevelVO>(Constants.SHEET_LEVELS);
 		}
 
 

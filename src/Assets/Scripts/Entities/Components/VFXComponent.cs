@@ -30,7 +30,7 @@ public class VFXComponent : EntityComponentBase
         var vo = VfxVO.GetVO<VfxVO>(uid);
         if (ViewGO == null)
         {
-            GameObject prefabGO = Context.Me.AssetManager.GetPrefab("Prefabs/VFX/", vo.Prefab);
+            GameObject prefabGO = Context.Me.AssetManager.GetPrefab(Constants.RESOURCES_VFX, vo.Prefab);
             ViewGO = GameObject.Instantiate(prefabGO);
             ViewGO.name = vo.Id;
         }

@@ -81,7 +81,7 @@ public class ViewComponent : EntityComponentBase
         {
             bool overrideExistingHalfResourceView = hasDepletedHalfResources;
 
-            SetView("Prefabs/Entities/", assetName, overrideExistingHalfResourceView);
+            SetView(Constants.RESOURCES_ENTITIES, assetName, overrideExistingHalfResourceView);
             if(overrideExistingHalfResourceView)
             {
                 hasDepletedHalfResources = false;
@@ -112,7 +112,7 @@ public class ViewComponent : EntityComponentBase
             var halfResourceassetName = row.HalfHealthPrefabArray[PrefabIndex];
             if(!string.IsNullOrEmpty(halfResourceassetName))
             {
-                SetView("Prefabs/Entities/", halfResourceassetName, true);
+                SetView(Constants.RESOURCES_ENTITIES, halfResourceassetName, true);
             }
         }
     }

@@ -108,7 +108,7 @@ public class ScreenFlyTextController  : ScreenControllerBase
 		FlyTextWrapper flyText;
 		if(flyTextPool.Count <= 0)
 		{
-			var prefab = Context.Me.AssetManager.GetPrefab("Prefabs/UI/", "FlyText");
+			var prefab = Context.Me.AssetManager.GetPrefab(Constants.RESOURCES_UI, "FlyText");
 			newObj = GameObject.Instantiate(prefab);
 			var text = Utils.FindGameObject(newObj, "Text").GetComponent<Text>();
 			var image = Utils.FindGameObject(newObj, "Image").GetComponent<Image>();

@@ -181,7 +181,7 @@ public class ScreenGameHUDController : ScreenControllerBase {
 	{
 		SetText("ShipProgressText", string.Format("ship: {0}%", progressPercent));
 		
-		SetImageFillAmount("ShipProgressBar", progressPercent <= 0 ? (float)0 : ((float)progressPercent/100f));
+		SetImageFillAmount("ShipProgressBar", progressPercent <= 0 ? 0f : ((float)progressPercent/100f));
 	}
 
 	private void SetDaysSurvived(int days)
@@ -533,7 +533,7 @@ public class ScreenGameHUDController : ScreenControllerBase {
 	{
 		disabledCharacterButtons [num] = false;	
 
-		imageDictionary["ImageCharacter" + (num+1).ToString()].CrossFadeAlpha(0.5f, ALPHA_DURATION, true);
+		imageDictionary["ImageCharacter" + (num+1).ToString()].CrossFadeAlpha(UNSELECTED_ALPHA, ALPHA_DURATION, true);
 	}
 
 	private void OnResetClicked()

@@ -75,7 +75,7 @@ public class ScreenHealthBarController : ScreenControllerBase {
         switch (eventId) {
             case EventId.EntityInitialized:
             {
-                GameObject hbPrefab = Context.Me.AssetManager.GetPrefab("Prefabs/UI/", "Healthbar");
+                GameObject hbPrefab = Context.Me.AssetManager.GetPrefab(Constants.RESOURCES_UI, "Healthbar");
 
                 if (healthbarPool.Count == 0) {
                     go = Object.Instantiate(hbPrefab);

@@ -60,8 +60,8 @@ public class EntityCharacterFactory : EntityFactory {
         Blackboard blackboard = null;
         if (needsBlackboard) {
             blackboard = entity.GO.AddComponent<Blackboard>();
-            blackboard.AddVariable("Entity", typeof(Entity));
-            blackboard.SetValue("Entity", entity);
+            blackboard.AddVariable(Constants.VAR_ENTITY, typeof(Entity));
+            blackboard.SetValue(Constants.VAR_ENTITY, entity);
         }
 
         // Behaviour Tree
